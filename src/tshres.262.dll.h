@@ -1,0 +1,1 @@
+Placeholder for the horizontal battery indicator resource (tshres.262.dll.h).

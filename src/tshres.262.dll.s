@@ -1,0 +1,1 @@
+Placeholder for the vertical battery indicator resource (tshres.262.dll.s).

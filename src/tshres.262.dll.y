@@ -1,0 +1,1 @@
+Placeholder for the round battery indicator resource (tshres.262.dll.y).
