@@ -91,7 +91,7 @@ namespace BatteryPercent
            if(!WP7RootToolsSDK.Environment.HasRootAccess())
            {
                // The page keeps running after this notice. Without root, the registry and file
-               // calls in modify throw, and modify's empty catch swallows the error.
+               // calls in modify throw, and modify shows the error.
                MessageBox.Show(AppResources.tRoot);//提示没有Root不能运行
            }
 
@@ -162,38 +162,37 @@ namespace BatteryPercent
 
                 if (state == shape.Heng)
                 {
-                    // The choice is stored before the files are touched. If the file work throws,
-                    // the finally block still saves it, so the stored style can differ from the
-                    // files on disk.
-                    setting["state"] = state;
+                    // The choice is stored only after the file work, so if that throws, the stored
+                    // style stays as it was.
                     addemui("tshres.262.dll.h", lang);
+                    setting["state"] = state;
                 }
                 if (state == shape.Shu)
                 {
-                    setting["state"] = state;
                     addemui("tshres.262.dll.s", lang);
+                    setting["state"] = state;
                 }
                 if (state == shape.Yuan)
                 {
-                    setting["state"] = state;
                     addemui("tshres.262.dll.y", lang);
+                    setting["state"] = state;
                 }
                 if (state == shape.Moren)
                 {
-                    setting["state"] = state;
                     origin();
+                    setting["state"] = state;
                 }
             }
-            catch { }
-            finally
+            catch (Exception ex)
             {
-                // This runs even when the registry or file work failed, so the reboot prompt
-                // appears either way.
-                setting.Save();
-                if (System.Windows.MessageBox.Show(AppResources.tMsg, AppResources.tMsgTitle, MessageBoxButton.OKCancel) == MessageBoxResult.OK)
-                {
-                    Phone.OS.Shutdown(EWX.EWX_REBOOT);
-                }
+                // The registry or file work failed: show why, and offer no reboot.
+                MessageBox.Show(ex.Message);
+                return;
+            }
+            setting.Save();
+            if (System.Windows.MessageBox.Show(AppResources.tMsg, AppResources.tMsgTitle, MessageBoxButton.OKCancel) == MessageBoxResult.OK)
+            {
+                Phone.OS.Shutdown(EWX.EWX_REBOOT);
             }
         }
         #endregion

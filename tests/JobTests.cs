@@ -115,22 +115,25 @@ namespace BatteryPercent.Tests
         }
 
         [Fact]
-        public void WithoutRootTheNoticeShowsAndWritingChangesNoFileButStillPrompts()
+        public void WithoutRootTheNoticeShowsAndWritingShowsTheErrorAndChangesNothing()
         {
             Put("registry.txt", "LocalMachine\\MUI\\sysLang=0x00000804\n");
             string output = Phone("ok\ntap c3\nbutton 1\nok\n");
             Assert.StartsWith("== MessageBox: \n" + AppResources.tRoot + "\n[ok]\n> ok\n---- /MainPage.xaml", output);
-            Assert.EndsWith(Prompt + "> ok\nThe phone reboots.\n", output);
+            Assert.Contains("> button 1\n== MessageBox: \nNo root access for registry.txt\n[ok]\n> ok\n---- /MainPage.xaml", output);
+            Assert.DoesNotContain(Prompt, output);
             Assert.Empty(Windows);
+            Assert.Contains("state\tBatteryPercent.shape\tMoren", Settings);
         }
 
         [Fact]
-        public void WithoutALanguageValueWritingChangesNoFileButStillPrompts()
+        public void AFailedFileWriteShowsTheErrorAndKeepsTheStoredStyle()
         {
-            Rooted("LocalMachine\\MUI\\other=0x1\n");
-            string output = Phone("tap c3\nbutton 1\ncancel\n");
-            Assert.Contains(Prompt + "> cancel\n", output);
-            Assert.Empty(Windows);
+            Rooted();
+            Directory.CreateDirectory(Path.Combine(device, "windows", "tshres.262.dll.0804.mui"));
+            string output = Phone("tap c3\nbutton 1\nok\n");
+            Assert.DoesNotContain(Prompt, output);
+            Assert.Contains("state\tBatteryPercent.shape\tMoren", Settings);
         }
 
         [Fact]
