@@ -78,7 +78,7 @@ namespace BatteryPercent
             ApplicationBar.Buttons.Add(appBarSaveButton);
             ApplicationBarMenuItem menu1=new ApplicationBarMenuItem(AppResources.tBarJiedian);
             ApplicationBarMenuItem menu2 = new ApplicationBarMenuItem(AppResources.tBarAbout);
-            menu1.Click += new EventHandler(onSaveClick);
+            menu1.Click += new EventHandler(onJiedianClick);
             menu2.Click+=new EventHandler(onAboutClick);
             ApplicationBar.MenuItems.Add(menu1);
             ApplicationBar.MenuItems.Add(menu2);
@@ -261,7 +261,7 @@ namespace BatteryPercent
 
         #region 主界面
         #region 结点
-        private void onSaveClick(object sender, EventArgs e)
+        private void onJiedianClick(object sender, EventArgs e)
         {
             // Launches a system executable directly through the root shell. This needs root
             // access, like the file operations.
