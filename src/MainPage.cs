@@ -164,17 +164,17 @@ namespace BatteryPercent
                 {
                     // The choice is stored only after the file work, so if that throws, the stored
                     // style stays as it was.
-                    addemui("tshres.262.dll.h", lang);
+                    addmui("tshres.262.dll.h", lang);
                     setting["state"] = state;
                 }
                 if (state == shape.Shu)
                 {
-                    addemui("tshres.262.dll.s", lang);
+                    addmui("tshres.262.dll.s", lang);
                     setting["state"] = state;
                 }
                 if (state == shape.Yuan)
                 {
-                    addemui("tshres.262.dll.y", lang);
+                    addmui("tshres.262.dll.y", lang);
                     setting["state"] = state;
                 }
                 if (state == shape.Moren)
@@ -244,7 +244,7 @@ namespace BatteryPercent
 
 
         #region 添加mui文件
-        private void addemui(string dllname, string _lang)
+        private void addmui(string dllname, string _lang)
         {
             String nameAdd = dllname;
             // Clears both the current-language file and the 0409 file before copying. The new
