@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using System.Windows.Navigation;
 using WP7RootToolsSDK;
 using Microsoft.Phone.Shell;
-using BatteryPercent;
 using System.Windows.Input;
 using CSharp___DllImport;
 
@@ -156,8 +155,7 @@ namespace BatteryPercent
                 // Reads the system UI language as a DWORD. Formatting it as eight hex digits and
                 // keeping the last four gives the locale code used in the file names. For example,
                 // 0x00000804 becomes "00000804", and the last four are "0804".
-                uint i = WP7RootToolsSDK.Registry.GetDWordValue(WP7RootToolsSDK.RegistryHyve.LocalMachine, "MUI", "sysLang");
-                lang = i.ToString("X8").Substring(4);
+                lang = WP7RootToolsSDK.Registry.GetDWordValue(WP7RootToolsSDK.RegistryHyve.LocalMachine, "MUI", "sysLang").ToString("X8").Substring(4);
 
 
                 if (state == shape.Heng)
@@ -190,7 +188,7 @@ namespace BatteryPercent
                 return;
             }
             setting.Save();
-            if (System.Windows.MessageBox.Show(AppResources.tMsg, AppResources.tMsgTitle, MessageBoxButton.OKCancel) == MessageBoxResult.OK)
+            if (MessageBox.Show(AppResources.tMsg, AppResources.tMsgTitle, MessageBoxButton.OKCancel) == MessageBoxResult.OK)
             {
                 Phone.OS.Shutdown(EWX.EWX_REBOOT);
             }
@@ -246,14 +244,13 @@ namespace BatteryPercent
         #region 添加mui文件
         private void addmui(string dllname, string _lang)
         {
-            String nameAdd = dllname;
             // Clears both the current-language file and the 0409 file before copying. The new
             // style then becomes the only replacement resource for this language.
             deletemui(_lang);
             deletemui("0409");
             // Copies the chosen style file from the app's own install folder, renaming it to the
             // locale-specific .mui name that deletemui later removes.
-            FileSystem.CopyFile(@"\Applications\Install\475e2474-f5c9-4b45-b5d7-3b33c1029592\Install\"+nameAdd, @"\windows\tshres.262.dll."+_lang+".mui");
+            FileSystem.CopyFile(@"\Applications\Install\475e2474-f5c9-4b45-b5d7-3b33c1029592\Install\"+dllname, @"\windows\tshres.262.dll."+_lang+".mui");
         }
         #endregion
 
