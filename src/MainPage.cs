@@ -160,26 +160,23 @@ namespace BatteryPercent
 
                 if (state == shape.Heng)
                 {
-                    // The choice is stored only after the file work, so if that throws, the stored
-                    // style stays as it was.
                     addmui("tshres.262.dll.h", lang);
-                    setting["state"] = state;
                 }
                 if (state == shape.Shu)
                 {
                     addmui("tshres.262.dll.s", lang);
-                    setting["state"] = state;
                 }
                 if (state == shape.Yuan)
                 {
                     addmui("tshres.262.dll.y", lang);
-                    setting["state"] = state;
                 }
                 if (state == shape.Moren)
                 {
                     origin();
-                    setting["state"] = state;
                 }
+                // The choice is stored only after the file work, so if that throws, the stored
+                // style stays as it was.
+                setting["state"] = state;
             }
             catch (Exception ex)
             {
